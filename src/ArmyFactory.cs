@@ -47,6 +47,7 @@ public class ArmyFactory : MonoBehaviour
         // the first run; rows are created again from those inactive templates.
         offset = minOffset;
         score = 0;
+        scoreText.text = "SCORE " + score.ToString ();
         GameOverPanel.SetActive (false);
         // Big and mid templates get two rows each, one RowHeight lower; small gets one row at the
         // template height, so rows at the same yOffset share a height.
