@@ -130,7 +130,8 @@ namespace UnityEngine
     // Ints kept as key=value lines in one file in the user's local application data folder.
     public static class PlayerPrefs
     {
-        static readonly string file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Liberators", "playerprefs.txt");
+        static readonly string file = Path.Combine(System.Environment.GetFolderPath(
+            System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "Liberators", "playerprefs.txt");
 
         static Dictionary<string, int> Read() => File.Exists(file)
             ? File.ReadAllLines(file).Select(line => line.Split('=')).ToDictionary(pair => pair[0], pair => int.Parse(pair[1]))
