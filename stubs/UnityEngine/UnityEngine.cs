@@ -215,8 +215,7 @@ namespace UnityEngine
             var due = routines.FindAll(r => Due(r.due));
             routines.RemoveAll(r => Due(r.due));
             foreach (var (owner, routine, _) in due)
-                if (!owner.gameObject.destroyed)
-                    Resume(owner, routine);
+                Resume(owner, routine);
             Contacts();
             foreach (var gone in destroys.Keys.Where(o => Due(destroys[o])).ToList()) {
                 destroys.Remove(gone);
@@ -224,7 +223,6 @@ namespace UnityEngine
                 scene.Remove(gone);
             }
             routines.RemoveAll(r => r.owner.gameObject.destroyed);
-            Input.keys = new string[0];
         }
 
         // OnTriggerEnter2D to both objects of each pair of active colliders that began to overlap.
