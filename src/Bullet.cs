@@ -12,15 +12,14 @@ public class Bullet : MonoBehaviour {
         StartCoroutine (Step ());
     }
 
-    //Makes the bullet move vertically at a fixed period and destroys it when it passes the top of the screen
+    //Makes the bullet move vertically at a fixed period and destroys it when it passes the top or bottom of the screen
     IEnumerator Step ()
     {
         while (true) 
         {
-            // Each step moves speed scaled pixels; a negative speed moves the bullet down.
-            transform.position = new Vector3 (transform.position.x, transform.position.y + speed * PixelPerfectCamera.scale, transform.position.z);
-            // Only the top edge is checked, so a downward bullet that hits nothing keeps moving.
-            if (transform.position.y >= 80) {
+            // Each step moves speed native pixels; a negative speed moves the bullet down.
+            transform.position = new Vector3 (transform.position.x, transform.position.y + speed, transform.position.z);
+            if (transform.position.y >= 80 || transform.position.y <= -80) {
                 Destroy (gameObject);
             }
             yield return new WaitForSeconds (WaitPeriod);

@@ -11,8 +11,7 @@ public class PixelPerfectCamera : MonoBehaviour {
     {
         var camera = GetComponent<Camera>();
         if (camera.orthographic) {
-            // Scale is screen height over native height, e.g. 480 / 160 = 3; it is static and also
-            // sets bullet step size.
+            // Scale is screen height over native height, e.g. 480 / 160 = 3.
             scale = Screen.height / nativeResolution.y;
             // Multiplies the static value, so each Awake compounds it.
             pixelsToUnits *= scale;

@@ -99,7 +99,7 @@ public class GameTests
         Run(0.05f, "3");
         var top = Column(2).First().transform.position;
         var bullet = Assert.Single(Bullets()).transform.position;
-        Assert.Equal(new Vector3(top.x, top.y + army.bulletYOffset + 3, 0), bullet);
+        Assert.Equal(new Vector3(top.x, top.y + army.bulletYOffset + 1, 0), bullet);
     }
 
     [Fact]
@@ -117,11 +117,15 @@ public class GameTests
     }
 
     [Fact]
-    public void BulletStepsBySpeedTimesScaleAndGoesAtTheTop()
+    public void BulletStepsBySpeedAndGoesPastTheTopOrBottom()
     {
         Play();
-        Assert.Equal(3, FiredBulletStep());
-        Run(1);
+        Assert.Equal(1, FiredBulletStep());
+        EmptyArmy();
+        defender.ShootRandom = 1;
+        Run(0.1f);
+        defender.ShootRandom = 0;
+        Run(6);
         Assert.Empty(Bullets());
     }
 
@@ -171,7 +175,7 @@ public class GameTests
         defender.ShootRandom = 1;
         Run(0.1f);
         defender.ShootRandom = 0;
-        Run(0.5f);
+        Run(1);
         Assert.Equal(44, army.Liberators.Count);
         Assert.DoesNotContain(top, Object.FindObjectsOfType<LiberatorUnit>());
         Assert.Empty(Bullets());
@@ -207,11 +211,10 @@ public class GameTests
     }
 
     [Fact]
-    public void CameraScaleIsScreenHeightOver160AndSetsTheBulletStep()
+    public void CameraScaleIsScreenHeightOver160AndSetsTheOrthographicSize()
     {
         Play(height: 320);
         Assert.Equal(2, PixelPerfectCamera.scale);
         Assert.Equal(160 / PixelPerfectCamera.pixelsToUnits, Object.FindObjectsOfType<Camera>()[0].orthographicSize);
-        Assert.Equal(2, FiredBulletStep());
     }
 }
