@@ -160,7 +160,7 @@ public class ArmyFactory : MonoBehaviour
         if (found != null && bulletLimitCount < maxBullets) {
             Vector3 bulletPos = new Vector3 (found.transform.position.x, found.transform.position.y + bulletYOffset, found.transform.position.z);
             GameObject bullet = (GameObject)Instantiate (ArmyBullet, bulletPos, Quaternion.identity);
-            bullet.name = "alabama";
+            bullet.name = "ArmyBullet";
             bullet.GetComponent<Bullet> ().Activate ();
         }
     }
