@@ -95,11 +95,9 @@ public class ArmyFactory : MonoBehaviour
     void CreateRow (GameObject basisObject, int yOffset)
     {
         for (int i = 0; i < RowLength; i++) {
-            Vector3 currentPos;
             // Column i sits i * RowUnit to the right of the template, e.g. column 8 is 160 units
             // over with the defaults.
-            currentPos = offsetVector (basisObject, i * RowUnit, yOffset);
-            GameObject liberator = (GameObject)Instantiate (basisObject, currentPos, Quaternion.identity);
+            GameObject liberator = (GameObject)Instantiate (basisObject, offsetVector (basisObject, i * RowUnit, yOffset), Quaternion.identity);
             liberator.SetActive (true);
             liberator.transform.SetParent (transform);
             // fire() picks units by this column index, 0..RowLength-1.
@@ -149,8 +147,7 @@ public class ArmyFactory : MonoBehaviour
             }
         }
         int bulletLimitCount = 0;
-        Bullet[] bullets = GameObject.FindObjectsOfType<Bullet> ();
-        foreach (Bullet bullet in bullets) {
+        foreach (Bullet bullet in GameObject.FindObjectsOfType<Bullet> ()) {
             // Only upward bullets count toward maxBullets; downward bullets from the defender are
             // ignored.
             if (bullet.speed > 0) {
